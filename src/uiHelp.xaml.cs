@@ -1,0 +1,14 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace wpfDoctorApp
+{
+    public partial class uiHelp : UserControl
+    {
+        public uiHelp()
+        {
+            // Loads the XAML markup; until this runs, e1 stays null.
+            InitializeComponent();
+        }
+    }
+}
