@@ -187,7 +187,7 @@ namespace wpfDoctorApp
                     }
                     else if (!Global.Instance.checkConnection())
                     {
-                        Global.Instance._main.setConnection("اتصال اینترنت قطع است.", "FFF35E5E");
+                        Global.Instance._main.setConnection("اتصال اینترنت قطع است.", "#FFF35E5E");
                     }
 
                     _img.Source = LoadImage(itm.address);
