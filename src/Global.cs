@@ -207,6 +207,13 @@ namespace wpfDoctorApp
                 return "";
             }
         }
+        public void deleteDoctor(users _d)
+        {
+            string sql = @"delete from users where code=@code";
+            SQLiteCommand command = new SQLiteCommand(sql, m_dbConnection);
+            command.Parameters.Add(new SQLiteParameter("@code", _d.code));
+            command.ExecuteNonQuery();
+        }
         /// <summary>
         /// For a non-report call, the patient row is added only if its code is new. An image row is
         /// added, linked by the patient's rowid, only if its id is new.

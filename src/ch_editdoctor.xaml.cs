@@ -130,7 +130,7 @@ namespace wpfDoctorApp
             _doctor.pass = txt_pass.Password;
             _doctor.name = txt_isok.Text;
             // The id is taken before registering. 0 means a new entry is added to lstusers; any
-            // other id replaces the entry with that id.
+            // other id replaces the entry with the same code, the key registerDoctor updates by.
             long _id = _doctor.id;
             string o = Global.Instance.registerDoctor(_doctor);
             // An empty or null reply means success, and any other reply is shown as the warning.
@@ -141,8 +141,8 @@ namespace wpfDoctorApp
                 { Global.Instance.lstusers.Add(_doctor); }
                 else
                 {
-                    // Assumes lstusers already holds an entry with this id.
-                    int index = Global.Instance.lstusers.FindIndex(m => m.id == _id);
+                    // Assumes lstusers already holds an entry with this code.
+                    int index = Global.Instance.lstusers.FindIndex(m => m.code == _doctor.code);
                     Global.Instance.lstusers[index] = _doctor;
                 }
                 ((UiSetting.uiUserList)Tag).grdUsers.Items.Refresh();

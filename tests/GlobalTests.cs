@@ -80,6 +80,18 @@ public class GlobalTests : IClassFixture<FirstStart>
     }
 
     [Fact]
+    public void Doctor_deleted_leaves_the_others()
+    {
+        g.getUsers();
+        g.registerDoctor(new users { id = 0, code = "D-del", pass = "p", name = "n" });
+        g.registerDoctor(new users { id = 0, code = "D-keep", pass = "p", name = "n" });
+        g.deleteDoctor(new users { code = "D-del" });
+        g.getUsers();
+        Assert.DoesNotContain(g.lstusers, m => m.code == "D-del");
+        Assert.Contains(g.lstusers, m => m.code == "D-keep");
+    }
+
+    [Fact]
     public void Sync_stores_each_image_once_and_advances_the_doctor()
     {
         g.getUsers();

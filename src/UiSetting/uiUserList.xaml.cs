@@ -39,6 +39,10 @@ namespace wpfDoctorApp.UiSetting
             {
                 if (grdUsers.SelectedItem == null)
                     return;
+                svcmaster.users _d = grdUsers.SelectedItem as svcmaster.users;
+                Global.Instance.deleteDoctor(_d);
+                Global.Instance.lstusers.Remove(_d);
+                grdUsers.Items.Refresh();
             }
 
         }
@@ -60,8 +64,12 @@ namespace wpfDoctorApp.UiSetting
 
         private void Button_Edit_click(object sender, RoutedEventArgs e)
         {
-           
-         
+            if (grdUsers.SelectedItem == null)
+                return;
+            ch_EditDoctor chEdit = new ch_EditDoctor(grdUsers.SelectedItem as svcmaster.users);
+            chEdit.Owner = this.Tag as MainWindow;
+            chEdit.Tag = this;
+            chEdit.ShowDialog();
         }
     }
 }
