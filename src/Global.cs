@@ -268,6 +268,18 @@ insert into patient_address (id_patient,id,address,date,time) select rowid,@id,@
             command.ExecuteNonQuery();
         }
         /// <summary>
+        /// Matches by code, since rows from a server search carry the service's ids. Image files
+        /// stay on disk.
+        /// </summary>
+        public void deletePatient(Patient _d)
+        {
+            string sql = @"delete from patient_address where id_patient in (select rowid from patient where code=@code);
+                            delete from patient where code=@code;";
+            SQLiteCommand command = new SQLiteCommand(sql, m_dbConnection);
+            command.Parameters.Add(new SQLiteParameter("@code", _d.code));
+            command.ExecuteNonQuery();
+        }
+        /// <summary>
         /// Search input is matched in one of three ways. A 10-character all-digit string matches
         /// code_meli exactly. A string containing "-" matches code exactly. Any other non-empty
         /// string does a name match where spaces become wildcards, so "ali reza" searches
@@ -315,6 +327,7 @@ order by a.rowid DESC {0} "
                     f_name = rdr.GetString(2),
                     f_family = rdr.GetString(3),
                     code = rdr.GetString(1),
+                    code_meli = rdr.GetString(0),
                     date = rdr.GetString(5),
                     time = rdr.GetString(6),
                     is_have_report = (string.IsNullOrEmpty(rdr.GetString(4)) ? 0 : 1) == 1,

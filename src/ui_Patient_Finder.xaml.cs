@@ -120,6 +120,16 @@ namespace wpfDoctorApp
 
         private void Button_delete_Click(object sender, RoutedEventArgs e)
         {
+            uiMessageBox uiMessageBox = new uiMessageBox("حذف بیمار", "آیا مطمئن هستید ؟", 0);
+            uiMessageBox.Owner = this.Tag as MainWindow;
+            uiMessageBox.ShowDialog();
+            if (uiMessageBox.result)
+            {
+                if (grdPatient.SelectedItem == null)
+                    return;
+                Global.Instance.deletePatient(grdPatient.SelectedItem as wpfDoctorApp.svcmaster.Patient);
+                btn_search_Click(null, null);
+            }
         }
 
         private void DataGridRow_MouseDoubleClick_1(object sender, MouseButtonEventArgs e)

@@ -135,8 +135,10 @@ public class GlobalTests : IClassFixture<FirstStart>
         g.addPatientTodb(patient("Q-1", "3333333333", "ali reza", "karimi"), 700201, "/q/1.jpg", false, "2026-12-01", "09:00:00");
         g.addPatientTodb(patient("Q-2", "4444444444", "sara", "karimi"), 700202, "/q/2.jpg", false, "2026-12-01", "09:00:00");
 
-        // 10 digits: the national code.
-        Assert.Equal("Q-1", g.search_patient("3333333333", "").Single().code);
+        // 10 digits: the national code, which the row carries on to the patient screen.
+        Patient byMeli = g.search_patient("3333333333", "").Single();
+        Assert.Equal("Q-1", byMeli.code);
+        Assert.Equal("3333333333", byMeli.code_meli);
         // With "-": the code.
         Assert.Equal("sara", g.search_patient("Q-2", "").Single().f_name);
         // Other text: name and family, spaces as wildcards.
@@ -176,5 +178,19 @@ public class GlobalTests : IClassFixture<FirstStart>
         Assert.Equal("new", found.f_name);
         Assert.Equal("family", found.f_family);
         Assert.Equal("checked", found.comment);
+    }
+
+    [Fact]
+    public void Patient_deleted_by_code_with_its_images()
+    {
+        g.addPatientTodb(patient("X-1", "8888888888", "gone", "patient"), 700501, "/x/1.jpg", false, "2026-12-01", "09:00:00");
+        g.addPatientTodb(patient("X-2", "9999999999", "kept", "patient"), 700502, "/x/2.jpg", false, "2026-12-01", "09:00:00");
+        long id = rowid("X-1");
+
+        // A server search's row carries the service's id, so the code is what counts.
+        g.deletePatient(new Patient { id = 560130, code = "X-1" });
+        Assert.Empty(g.search_patient("X-1", ""));
+        Assert.Empty(g.load_images(id, ""));
+        Assert.Single(g.search_patient("X-2", ""));
     }
 }
