@@ -77,18 +77,20 @@ namespace wpfDoctorApp
 
             string sql = @" select name,code,pass,id_last_fetch from  users";
             SQLiteCommand command = new SQLiteCommand(sql, m_dbConnection);
-            SQLiteDataReader rdr = command.ExecuteReader();
-            int i = 1;
-            while (rdr.Read())
+            using (SQLiteDataReader rdr = command.ExecuteReader())
             {
-                lstusers.Add(new users()
+                int i = 1;
+                while (rdr.Read())
                 {
-                    id = rdr.GetInt64(3),
-                    name = rdr.GetString(0),
-                    code = rdr.GetString(1),
-                    pass = rdr.GetString(2)
-                });
-                i++;
+                    lstusers.Add(new users()
+                    {
+                        id = rdr.GetInt64(3),
+                        name = rdr.GetString(0),
+                        code = rdr.GetString(1),
+                        pass = rdr.GetString(2)
+                    });
+                    i++;
+                }
             }
         }
         /// <summary>
@@ -100,17 +102,19 @@ namespace wpfDoctorApp
         {
             string sql = @" select id,value from  setting order by id ASC";
             SQLiteCommand command = new SQLiteCommand(sql, m_dbConnection);
-            SQLiteDataReader rdr = command.ExecuteReader();
+            using (SQLiteDataReader rdr = command.ExecuteReader())
+            {
 
-            rdr.Read();
-            // The stored text must parse as an integer. For example, the seeded '10' becomes 10.
-            time_period = Convert.ToInt32(rdr.GetString(1));
+                rdr.Read();
+                // The stored text must parse as an integer. For example, the seeded '10' becomes 10.
+                time_period = Convert.ToInt32(rdr.GetString(1));
 
-            rdr.Read();
-            address_default = rdr.GetString(1);
+                rdr.Read();
+                address_default = rdr.GetString(1);
 
-            rdr.Read();
-            report_date_last = rdr.GetString(1);
+                rdr.Read();
+                report_date_last = rdr.GetString(1);
+            }
             if (string.IsNullOrEmpty(report_date_last))
                 report_date_last = "2020-01-01 00:00:00";
         }
@@ -302,7 +306,7 @@ insert into patient_address (id_patient,id,address,date,time) select rowid,@id,@
                         where = "where code_meli=@str";
                     }
                 }
-                else if (s.Contains("-"))
+                if (s.Contains("-"))
                 {
                     where = "where code=@str";
                 }
@@ -318,22 +322,24 @@ order by a.rowid DESC {0} "
             SQLiteCommand command = new SQLiteCommand(sql, m_dbConnection);
             // Parameters the SQL does not use are ignored.
             command.Parameters.Add(new SQLiteParameter("@str", s.Replace(' ', '%')));
-            SQLiteDataReader rdr = command.ExecuteReader();
-            while (rdr.Read())
+            using (SQLiteDataReader rdr = command.ExecuteReader())
             {
-                list.Add(new Patient()
+                while (rdr.Read())
                 {
-                    id = rdr.GetInt32(8),
-                    f_name = rdr.GetString(2),
-                    f_family = rdr.GetString(3),
-                    code = rdr.GetString(1),
-                    code_meli = rdr.GetString(0),
-                    date = rdr.GetString(5),
-                    time = rdr.GetString(6),
-                    is_have_report = (string.IsNullOrEmpty(rdr.GetString(4)) ? 0 : 1) == 1,
-                    comment = rdr.GetString(7),
-                    addrtess_report = rdr.GetString(4)
-                });
+                    list.Add(new Patient()
+                    {
+                        id = rdr.GetInt32(8),
+                        f_name = rdr.GetString(2),
+                        f_family = rdr.GetString(3),
+                        code = rdr.GetString(1),
+                        code_meli = rdr.GetString(0),
+                        date = rdr.GetString(5),
+                        time = rdr.GetString(6),
+                        is_have_report = (string.IsNullOrEmpty(rdr.GetString(4)) ? 0 : 1) == 1,
+                        comment = rdr.GetString(7),
+                        addrtess_report = rdr.GetString(4)
+                    });
+                }
             }
             return list;
         }
@@ -357,7 +363,7 @@ order by a.rowid DESC {0} "
                         where = "where code_meli=@str";
                     }
                 }
-                else if (s.Contains("-"))
+                if (s.Contains("-"))
                 {
                     where = "where code=@str";
                 }
@@ -370,21 +376,23 @@ order by a.rowid DESC {0} "
                 , top, where);
             SQLiteCommand command = new SQLiteCommand(sql, m_dbConnection);
             command.Parameters.Add(new SQLiteParameter("@str", s.Replace(' ', '%')));
-            SQLiteDataReader rdr = command.ExecuteReader();
-            while (rdr.Read())
+            using (SQLiteDataReader rdr = command.ExecuteReader())
             {
-                list.Add(new Patient()
+                while (rdr.Read())
                 {
-                    id = rdr.GetInt32(8),
-                    f_name = rdr.GetString(2),
-                    f_family = rdr.GetString(3),
-                    code = rdr.GetString(1),
-                    date = rdr.GetString(5),
-                    time = rdr.GetString(6),
-                    is_have_report = (string.IsNullOrEmpty(rdr.GetString(4)) ? 0 : 1) == 1,
-                    comment = rdr.GetString(7),
-                    addrtess_report = rdr.GetString(4)
-                });
+                    list.Add(new Patient()
+                    {
+                        id = rdr.GetInt32(8),
+                        f_name = rdr.GetString(2),
+                        f_family = rdr.GetString(3),
+                        code = rdr.GetString(1),
+                        date = rdr.GetString(5),
+                        time = rdr.GetString(6),
+                        is_have_report = (string.IsNullOrEmpty(rdr.GetString(4)) ? 0 : 1) == 1,
+                        comment = rdr.GetString(7),
+                        addrtess_report = rdr.GetString(4)
+                    });
+                }
             }
             return list;
         }
@@ -396,10 +404,12 @@ order by a.rowid DESC {0} "
             string sql = @" select 1 from patient where code=@code";
             SQLiteCommand command = new SQLiteCommand(sql, m_dbConnection);
             command.Parameters.Add(new SQLiteParameter("@code", p.code));
-            SQLiteDataReader rdr = command.ExecuteReader();
-            while (rdr.Read())
+            using (SQLiteDataReader rdr = command.ExecuteReader())
             {
-                return true;
+                while (rdr.Read())
+                {
+                    return true;
+                }
             }
             return false;
         }
@@ -420,15 +430,17 @@ order by rowid
             SQLiteCommand command = new SQLiteCommand(sql, m_dbConnection);
             command.Parameters.Add(new SQLiteParameter("@id", id));
             command.Parameters.Add(new SQLiteParameter("@codemeli", codemeli));
-            SQLiteDataReader rdr = command.ExecuteReader();
-            while (rdr.Read())
+            using (SQLiteDataReader rdr = command.ExecuteReader())
             {
-                list.Add(new images()
+                while (rdr.Read())
                 {
-                    address = rdr.GetString(0),
-                    date = rdr.GetString(1),
-                    time = rdr.GetString(2)
-                });
+                    list.Add(new images()
+                    {
+                        address = rdr.GetString(0),
+                        date = rdr.GetString(1),
+                        time = rdr.GetString(2)
+                    });
+                }
             }
             return list;
         }

@@ -103,14 +103,14 @@ namespace serviceMaster
 
         public List<Patient> search_patient_From_server(List<users> lstUsers, string search, string top)
         {
-            // The rules of Global.search_patient: 10 digits is a national code, "-" a code, any
+            // The rules of Global.search_patient: "-" is a code, 10 digits a national code, any
             // other text the name and family with spaces as wildcards.
             long n;
             Func<Row, bool> match = r => true;
-            if (search.Length == 10 && long.TryParse(search, out n))
-                match = r => r.code_meli == search;
-            else if (search.Contains("-"))
+            if (search.Contains("-"))
                 match = r => r.code == search;
+            else if (search.Length == 10 && long.TryParse(search, out n))
+                match = r => r.code_meli == search;
             else if (search.Length > 0)
             {
                 Regex name = new Regex(string.Join(".*", search.Split(' ').Select(Regex.Escape)), RegexOptions.IgnoreCase);
