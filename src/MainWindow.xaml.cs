@@ -206,73 +206,84 @@ namespace wpfDoctorApp
                     {
                         setConnection("درحال واکشی اطلاعات", "#FF93EA93");
 
-                        IserviceMasterClient _svc = new IserviceMasterClient(Global.Instance.binding, Global.Instance.endpoint);
-                        List<Patient> _lst = _svc.load_patients(Global.Instance.lstusers, Global.Instance.report_date_last);
-
-                        // After a successful fetch, the wait is time_period minutes. For example,
-                        // 5 becomes 300 seconds.
-                        Master_check_internet_access = Global.Instance.time_period * 60;
-
-                        setConnection("واکشی اطلاعات کامل شد", "#FF93EA93");
-
-                        #region :: Store Data ::
-                        foreach (Patient item in _lst)
+                        try
                         {
-                            // An id of zero or less carries only a report. It is written only when
-                            // the patient already exists, and only from files[0].
-                            if (item.id > 0)
+                            IserviceMasterClient _svc = new IserviceMasterClient(Global.Instance.binding, Global.Instance.endpoint);
+                            List<Patient> _lst = _svc.load_patients(Global.Instance.lstusers, Global.Instance.report_date_last);
+                            _svc.Close();
+
+                            // After a successful fetch, the wait is time_period minutes. For example,
+                            // 5 becomes 300 seconds.
+                            Master_check_internet_access = Global.Instance.time_period * 60;
+
+                            setConnection("واکشی اطلاعات کامل شد", "#FF93EA93");
+
+                            #region :: Store Data ::
+                            foreach (Patient item in _lst)
                             {
-                                // The folder is Year\Month\code from the time of download, not the
-                                // image date. The month is not zero-padded, so March is "3".
-                                string _patient_dir = Global.Instance.address_default + @"\" + DateTime.Now.Year + @"\" + DateTime.Now.Month + @"\" + item.code;
-                                if (!IsInsideFolder(Global.Instance.address_default, _patient_dir))
-                                    continue;
-                                Directory.CreateDirectory(_patient_dir);
-                                foreach (images _img in item.files)
+                                // An id of zero or less carries only a report. It is written only when
+                                // the patient already exists, and only from files[0].
+                                if (item.id > 0)
                                 {
-                                    string _file_name = item.id.ToString();
-                                    if (_img.is_report)
-                                        _file_name = "Report_" + item.code;
-                                    if (!IsInsideFolder(Global.Instance.address_default, _patient_dir + @"\" + _file_name + ".jpg"))
-                                        continue;
-                                    // FileMode.Create overwrites any existing file of the same
-                                    // name.
-                                    using (FileStream file2 = new FileStream(_patient_dir + @"\" + _file_name + ".jpg", FileMode.Create, System.IO.FileAccess.Write))
-                                    {
-                                        file2.Write(_img.bytes, 0, _img.bytes.Length);
-                                    }
-                                    Global.Instance.addPatientTodb(item, item.id, _patient_dir + @"\" + _file_name + ".jpg", _img.is_report, _img.date, _img.time, false);
-                                    // Exactly one user must have item.doctor_code. Single throws
-                                    // when none or several match.
-                                    Global.Instance.lstusers.Single(m => m.code == item.doctor_code).id = item.id;
-                                }
-                            }
-                            else
-                            {
-                                // CHECK FOR REPORT ADD
-                                if (Global.Instance.isExistPatientForReport(new Patient { code = item.code }))
-                                {
+                                    // The folder is Year\Month\code from the time of download, not the
+                                    // image date. The month is not zero-padded, so March is "3".
                                     string _patient_dir = Global.Instance.address_default + @"\" + DateTime.Now.Year + @"\" + DateTime.Now.Month + @"\" + item.code;
-                                    if (!IsInsideFolder(Global.Instance.address_default, _patient_dir)
-                                        || !IsInsideFolder(Global.Instance.address_default, _patient_dir + @"\Report_" + item.code + ".jpg"))
+                                    if (!IsInsideFolder(Global.Instance.address_default, _patient_dir))
                                         continue;
                                     Directory.CreateDirectory(_patient_dir);
-
-                                    using (FileStream file2 = new FileStream(_patient_dir + @"\Report_" + item.code + ".jpg", FileMode.Create, System.IO.FileAccess.Write))
+                                    foreach (images _img in item.files)
                                     {
-                                        file2.Write(item.files[0].bytes, 0, item.files[0].bytes.Length);
+                                        string _file_name = _img.code_reserved;
+                                        if (_img.is_report)
+                                            _file_name = "Report_" + item.code;
+                                        if (!IsInsideFolder(Global.Instance.address_default, _patient_dir + @"\" + _file_name + ".jpg"))
+                                            continue;
+                                        // FileMode.Create overwrites any existing file of the same
+                                        // name.
+                                        using (FileStream file2 = new FileStream(_patient_dir + @"\" + _file_name + ".jpg", FileMode.Create, System.IO.FileAccess.Write))
+                                        {
+                                            file2.Write(_img.bytes, 0, _img.bytes.Length);
+                                        }
+                                        Global.Instance.addPatientTodb(item, item.id, _patient_dir + @"\" + _file_name + ".jpg", _img.is_report, _img.date, _img.time, false);
+                                        // Exactly one user must have item.doctor_code. Single throws
+                                        // when none or several match.
+                                        Global.Instance.lstusers.Single(m => m.code == item.doctor_code).id = item.id;
                                     }
-                                    Global.Instance.addPatientTodb(item, item.id, _patient_dir + @"\Report_" + item.code + ".jpg", true, item.date, "", false);
+                                }
+                                else
+                                {
+                                    // CHECK FOR REPORT ADD
+                                    if (Global.Instance.isExistPatientForReport(new Patient { code = item.code }))
+                                    {
+                                        string _patient_dir = Global.Instance.address_default + @"\" + DateTime.Now.Year + @"\" + DateTime.Now.Month + @"\" + item.code;
+                                        if (!IsInsideFolder(Global.Instance.address_default, _patient_dir)
+                                            || !IsInsideFolder(Global.Instance.address_default, _patient_dir + @"\Report_" + item.code + ".jpg"))
+                                            continue;
+                                        Directory.CreateDirectory(_patient_dir);
+
+                                        using (FileStream file2 = new FileStream(_patient_dir + @"\Report_" + item.code + ".jpg", FileMode.Create, System.IO.FileAccess.Write))
+                                        {
+                                            file2.Write(item.files[0].bytes, 0, item.files[0].bytes.Length);
+                                        }
+                                        Global.Instance.addPatientTodb(item, item.id, _patient_dir + @"\Report_" + item.code + ".jpg", true, item.date, "", false);
+                                    }
                                 }
                             }
+                            // A batch of 10 or more patients replaces the wait set above with 60
+                            // seconds.
+                            if (_lst.Count >= 10)
+                            {
+                                Master_check_internet_access = 60;
+                            }
+                            #endregion
                         }
-                        // A batch of 10 or more patients replaces the wait set above with 60
-                        // seconds.
-                        if (_lst.Count >= 10)
+                        catch (Exception ex)
                         {
-                            Master_check_internet_access = 60;
+                            // The fetch, a file write or a lookup failed. The handler goes on, so the timer
+                            // starts again and the next check comes in 10 seconds.
+                            setConnection(ex.Message, "#FFF35E5E");
+                            Master_check_internet_access = 10;
                         }
-                        #endregion
                     }
                 }
                 this.Dispatcher.Invoke(new Action(() =>
@@ -317,7 +328,7 @@ namespace wpfDoctorApp
         {
             foreach (DriveInfo drive in DriveInfo.GetDrives())
             {
-                if (drive.IsReady && drive.Name == Path.GetPathRoot(driveName))
+                if (drive.IsReady && string.Equals(drive.Name, Path.GetPathRoot(driveName), StringComparison.OrdinalIgnoreCase))
                 {
                     return drive.TotalFreeSpace;
                 }
