@@ -191,11 +191,20 @@ namespace wpfDoctorApp
             }
             // Writes the text that Button_ok_Click refuses to save.
             if (!Global.Instance.checkConnection()) { txt_isok.Text = "Faild To Connect"; return; }
-            // Each check opens its own client and closes it after the call.
+            // Each check opens its own client and closes it after the call, or aborts it when the
+            // call fails.
             svcmaster.IserviceMasterClient sv1 = new svcmaster.IserviceMasterClient(Global.Instance.binding, Global.Instance.endpoint);
-            string i = sv1.check_doctor(txt_Code.Text, txt_pass.Password);
-            txt_isok.Text = i;
-            sv1.Close();
+            try
+            {
+                string i = sv1.check_doctor(txt_Code.Text, txt_pass.Password);
+                txt_isok.Text = i;
+                sv1.Close();
+            }
+            catch
+            {
+                sv1.Abort();
+                throw;
+            }
         }
     }
 }

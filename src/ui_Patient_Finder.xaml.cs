@@ -181,9 +181,20 @@ namespace wpfDoctorApp
                                 else
                                     filter = "2000";
 
-                        // A new client is made per search. The call is synchronous, so the UI
-                        // waits for the server.
-                        var result = new svcmaster.IserviceMasterClient(Global.Instance.binding, Global.Instance.endpoint).search_patient_From_server(Global.Instance.lstusers, search_txt, filter);
+                        // A new client is made per search and closed after it. The call is
+                        // synchronous, so the UI waits for the server.
+                        var svc = new svcmaster.IserviceMasterClient(Global.Instance.binding, Global.Instance.endpoint);
+                        List<svcmaster.Patient> result;
+                        try
+                        {
+                            result = svc.search_patient_From_server(Global.Instance.lstusers, search_txt, filter);
+                            svc.Close();
+                        }
+                        catch
+                        {
+                            svc.Abort();
+                            throw;
+                        }
 
                         grdPatient.ItemsSource = result;
                     }

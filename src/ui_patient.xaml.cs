@@ -53,13 +53,16 @@ namespace wpfDoctorApp
                 string.IsNullOrEmpty(_patient.addrtess_report)
                 )
             {
+                IserviceMasterClient svc = null;
                 try
                 {
-                    IserviceMasterClient svc = new IserviceMasterClient(Global.Instance.binding, Global.Instance.endpoint);
+                    svc = new IserviceMasterClient(Global.Instance.binding, Global.Instance.endpoint);
                     lst = svc.load_patient_Files(Global.Instance.lstusers, new Patient { code = _patient.code });
+                    svc.Close();
                 }
                 catch (Exception ss)
                 {
+                    svc?.Abort();
                     MessageBox.Show(ss.Message);
                     Global.Instance._main.btn_back_MainPage_Click(null,null);
                     return;
@@ -217,6 +220,8 @@ namespace wpfDoctorApp
             start.X = p.X;
             start.Y = p.Y;
             start = e.GetPosition(this.img_xray);
+            LastContrastX = _patient.LastContrastX;
+            LastContrastY = _patient.LastContrastY;
 
         }
 
@@ -244,9 +249,9 @@ namespace wpfDoctorApp
 
         private BitmapImage LoadImage(string imageData)
         {
-            if (imageData == null || imageData.Length == 0) return null;
+            if (imageData == null || imageData.Length == 0 || !File.Exists(imageData)) return null;
             var image = new BitmapImage();
-            using (FileStream stream = new FileStream(imageData, FileMode.Open))
+            using (FileStream stream = new FileStream(imageData, FileMode.Open, FileAccess.Read))
             {
                 image.BeginInit();
                 image.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
