@@ -58,7 +58,7 @@ namespace wpfDoctorApp
                 Global.Instance.CreateDefaultDb();
             }
 
-            Global.Instance.getUsers();//טעינת کاربران
+            Global.Instance.getUsers();//بارگذاری کاربران
             Global.Instance.read_setting();
             masterTimer();
 

@@ -7,7 +7,7 @@ namespace wpfDoctorApp
     {
         public uiHelp()
         {
-            // Loads the XAML markup; until this runs, e1 stays null.
+            // Loads the XAML markup; until this runs, exp_help stays null.
             InitializeComponent();
         }
     }

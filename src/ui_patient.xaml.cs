@@ -379,11 +379,11 @@ namespace wpfDoctorApp
 
         private void btn_filter_Click(object sender, RoutedEventArgs e)
         {
-            if (!popinsurance.IsOpen)
+            if (!popfilter.IsOpen)
             {
-                popinsurance.Width = (sender as Button).ActualWidth;
-                popinsurance.PlacementTarget = (sender as Button);
-                popinsurance.IsOpen = true;
+                popfilter.Width = (sender as Button).ActualWidth;
+                popfilter.PlacementTarget = (sender as Button);
+                popfilter.IsOpen = true;
             }
         }
 

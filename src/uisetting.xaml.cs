@@ -8,13 +8,13 @@ namespace wpfDoctorApp
         public uiSetting()
         {
             InitializeComponent();
-            Loaded += uiInsuranceList_Loaded;
+            Loaded += uiSetting_Loaded;
         }
 
         /// <summary>
         /// Reads the stored settings again every time this control is loaded.
         /// </summary>
-        private void uiInsuranceList_Loaded(object sender, System.Windows.RoutedEventArgs e)
+        private void uiSetting_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {
             Global.Instance.read_setting();
             txt_time.Text = Global.Instance.time_period.ToString();

@@ -16,10 +16,10 @@ namespace wpfDoctorApp.UiSetting
         {
             this.InitializeComponent();
 
-            this.Loaded += new RoutedEventHandler(uiInsuranceList_Loaded);
+            this.Loaded += new RoutedEventHandler(uiUserList_Loaded);
         }
 
-        void uiInsuranceList_Loaded(object sender, RoutedEventArgs e)
+        void uiUserList_Loaded(object sender, RoutedEventArgs e)
         {
             // Users are fetched again on every Loaded event, and WPF can raise Loaded more than
             // once for the same control.
