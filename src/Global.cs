@@ -79,7 +79,6 @@ namespace wpfDoctorApp
             SQLiteCommand command = new SQLiteCommand(sql, m_dbConnection);
             using (SQLiteDataReader rdr = command.ExecuteReader())
             {
-                int i = 1;
                 while (rdr.Read())
                 {
                     lstusers.Add(new users()
@@ -89,7 +88,6 @@ namespace wpfDoctorApp
                         code = rdr.GetString(1),
                         pass = rdr.GetString(2)
                     });
-                    i++;
                 }
             }
         }
@@ -300,8 +298,7 @@ insert into patient_address (id_patient,id,address,date,time) select rowid,@id,@
                 {
                     long i;
 
-                    bool result = long.TryParse(s, out i);
-                    if (result)
+                    if (long.TryParse(s, out i))
                     {
                         where = "where code_meli=@str";
                     }
@@ -335,7 +332,7 @@ order by a.rowid DESC {0} "
                         code_meli = rdr.GetString(0),
                         date = rdr.GetString(5),
                         time = rdr.GetString(6),
-                        is_have_report = (string.IsNullOrEmpty(rdr.GetString(4)) ? 0 : 1) == 1,
+                        is_have_report = !string.IsNullOrEmpty(rdr.GetString(4)),
                         comment = rdr.GetString(7),
                         addrtess_report = rdr.GetString(4)
                     });
@@ -357,8 +354,7 @@ order by a.rowid DESC {0} "
                 {
                     long i;
 
-                    bool result = long.TryParse(s, out i);
-                    if (result)
+                    if (long.TryParse(s, out i))
                     {
                         where = "where code_meli=@str";
                     }
@@ -388,7 +384,7 @@ order by a.rowid DESC {0} "
                         code = rdr.GetString(1),
                         date = rdr.GetString(5),
                         time = rdr.GetString(6),
-                        is_have_report = (string.IsNullOrEmpty(rdr.GetString(4)) ? 0 : 1) == 1,
+                        is_have_report = !string.IsNullOrEmpty(rdr.GetString(4)),
                         comment = rdr.GetString(7),
                         addrtess_report = rdr.GetString(4)
                     });

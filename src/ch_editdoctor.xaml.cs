@@ -165,13 +165,12 @@ namespace wpfDoctorApp
         {
             try
             {
-                // Keys 1 to 9 pick items 0 to 8. NumPad3 is 77, and 77 - 74 - 1 gives 2. D3 is 37,
-                // and 37 - 34 - 1 also gives 2. If sender is not a ComboBox, the resulting
-                // exception is swallowed.
+                // Keys 1 to 9 pick items 0 to 8, so NumPad3 and D3 both give 2. If sender is not a
+                // ComboBox, the resulting exception is swallowed.
                 if (e.Key >= Key.NumPad1 && e.Key <= Key.NumPad9)
-                    (sender as ComboBox).SelectedIndex = ((Int32)e.Key) - 74 - 1;
+                    (sender as ComboBox).SelectedIndex = e.Key - Key.NumPad0 - 1;
                 if (e.Key >= Key.D1 && e.Key <= Key.D9)
-                    (sender as ComboBox).SelectedIndex = ((Int32)e.Key) - 34 - 1;
+                    (sender as ComboBox).SelectedIndex = e.Key - Key.D0 - 1;
             }
             catch (Exception)
             { }
@@ -196,8 +195,7 @@ namespace wpfDoctorApp
             svcmaster.IserviceMasterClient sv1 = new svcmaster.IserviceMasterClient(Global.Instance.binding, Global.Instance.endpoint);
             try
             {
-                string i = sv1.check_doctor(txt_Code.Text, txt_pass.Password);
-                txt_isok.Text = i;
+                txt_isok.Text = sv1.check_doctor(txt_Code.Text, txt_pass.Password);
                 sv1.Close();
             }
             catch

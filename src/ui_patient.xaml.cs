@@ -216,9 +216,6 @@ namespace wpfDoctorApp
 
         private void Img_xray_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
-            Point p = Mouse.GetPosition(this.img_xray);
-            start.X = p.X;
-            start.Y = p.Y;
             start = e.GetPosition(this.img_xray);
             LastContrastX = _patient.LastContrastX;
             LastContrastY = _patient.LastContrastY;
@@ -235,8 +232,8 @@ namespace wpfDoctorApp
                 float left = (float)speed.X;
                 float top = (float)speed.Y;
 
-                LastContrastX = _patient.LastContrastX - (double)(left / (img_xray.image.ActualWidth / 0.8));
-                LastContrastY = _patient.LastContrastY - (double)(top / (img_xray.image.ActualHeight / 0.5));
+                LastContrastX = _patient.LastContrastX - left / (img_xray.image.ActualWidth / 0.8);
+                LastContrastY = _patient.LastContrastY - top / (img_xray.image.ActualHeight / 0.5);
                 img_xray.image.Effect = new BrightContrastEffect { Contrast = LastContrastX, Brightness = LastContrastY };
             }
         }

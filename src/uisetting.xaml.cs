@@ -51,9 +51,8 @@ namespace wpfDoctorApp
         {
             using (System.Windows.Forms.FolderBrowserDialog fdb = new System.Windows.Forms.FolderBrowserDialog())
             {
-                System.Windows.Forms.DialogResult rs = fdb.ShowDialog();
                 // Only OK copies the path. Cancel keeps the previous folder.
-                if (rs == System.Windows.Forms.DialogResult.OK)
+                if (fdb.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     txt_address.Text = fdb.SelectedPath;
                 }
